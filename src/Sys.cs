@@ -4,8 +4,6 @@ using System.Reflection;
 using System.Diagnostics;
 
 using DML2.Enums;
-using DML2.IO.DomainItemIO;
-using DML2.IO.InfoItemIO;
 using System.IO;
 using System.Xml.Serialization;
 using DML2.IO.LastUpdateIO;

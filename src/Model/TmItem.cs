@@ -177,8 +177,8 @@ namespace DML2.Model
         private void CsvBackupList_ItemAdded(object sender, CsvBackupList.ItemAddedEventArgs e)
         {
             var name = this.SerialNum;
-            // Independent units are shown without a block suffix.
-            if (this.Block != TmBlock.Independent)
+            // Units with no block are shown without a block suffix.
+            if (this.Block != TmBlock.None)
             {
                 name += "(" + this.Block.GetText() + ")";
             }

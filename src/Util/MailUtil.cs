@@ -1,6 +1,4 @@
-using DML2.DataStore;
 using DML2.Enums;
-using DML2.Models.Source;
 using MailKit;
 using MailKit.Net.Imap;
 using MailKit.Net.Pop3;
