@@ -680,7 +680,7 @@ namespace DML2.Main
 
                     // Only a mail that was sent is kept in the shared "other mail" buffer, stamped
                     // with the local send time.
-                    if (mailSender.Result == MailSender.ResultType.OK)
+                    if (mailSender.Result == ResultCode.Ok)
                     {
                         alert.SendTime = DateTime.Now;
                         Sys.Instance.MailBufOther.Add(alert);
@@ -969,7 +969,7 @@ namespace DML2.Main
 
                     // The device name and the send record are stored only after a send that
                     // worked. A failed or cancelled send leaves the device unchanged.
-                    if (mailSender.Result == MailSender.ResultType.OK)
+                    if (mailSender.Result == ResultCode.Ok)
                     {
                         // DeviceName is kept so the next interval mail uses the same name.
                         dmItem.DeviceName = dlg.DeviceName;//送信メールに指定した端末名を記憶
@@ -1352,8 +1352,8 @@ namespace DML2.Main
             }
 
             var log = Sys.Instance.LogList;
-            var flag = LogType.ApptCtrl;
-            var level = LogLevel.Ok;
+            var flag = LogType.Info;
+            var level = LogLevel.Info;
             var title = "アプリケーション終了。（" + reason + "）";
             var detail = e.CloseReason.ToString();
 
