@@ -1,0 +1,119 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using DML2.AppSettings;
+using DML2.Enums;
+using DML2.Forms;
+using DML2.Main;
+using DML2.Model;
+using Xunit;
+
+namespace DML2.Tests
+{
+    /// <summary>
+    /// Jobs 1-3: the start dialogs, the log window and the busy dialog's cancel.
+    /// </summary>
+    public class StartDialogTests
+    {
+        private static string NewDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        [Fact]
+        public void DataDirSelect_ChosenFolderIsSavedAndLoadedBack()
+        {
+            string dir = NewDir();
+            var settings = new SysSettings();
+            string old = settings.LoadDataDir();
+            var dlg = new FormDataDirSelect();
+            try
+            {
+                dlg.Show();
+                // Empty or missing folders are refused and the dialog stays open.
+                FormDriver.SetText(dlg, "txtDataDir", "");
+                Assert.Contains("指定してください", FormDriver.ClickExpectingMessage(dlg, "btnOK"));
+                FormDriver.SetText(dlg, "txtDataDir", Path.Combine(dir, "none"));
+                Assert.Contains("存在しません", FormDriver.ClickExpectingMessage(dlg, "btnOK"));
+                Assert.Equal(DialogResult.None, dlg.DialogResult);
+
+                FormDriver.SetText(dlg, "txtDataDir", dir);
+                FormDriver.Click(dlg, "btnOK");
+                Assert.Equal(DialogResult.OK, dlg.DialogResult);
+
+                // As Program.AppStart: save the choice, and the next start reads it back.
+                settings.SaveDataDir(dlg.DataDir);
+                Assert.Equal(dir, new SysSettings().LoadDataDir());
+            }
+            finally
+            {
+                dlg.Dispose();
+                settings.SaveDataDir(old);
+            }
+        }
+
+        [Fact]
+        public void FormLog_ListsLogsAndFollowsAddFromWorkerThread()
+        {
+            var logs = new LogList(NewDir());
+            logs.Add(LogType.Info, LogLevel.Info, "起動", "");
+            logs.ClearNewFlag();
+            using (var dlg = new FormLog(new ImageList()))
+            {
+                dlg.Attach(logs);
+                dlg.Show();
+                var view = FormDriver.Get<ListView>(dlg, "cLView");
+                Assert.Single(view.Items);
+
+                var worker = new Thread(() => logs.Add(LogType.PopErr, LogLevel.Error, "受信失敗", "詳細"));
+                worker.Start();
+                worker.Join();
+                var until = DateTime.Now.AddSeconds(5);
+                while (view.Items.Count < 2 && DateTime.Now < until)
+                {
+                    Application.DoEvents();
+                }
+                Assert.Equal(2, view.Items.Count);
+                ListViewItem li = view.Items[1];
+                Assert.Equal(new[] { LogType.PopErr.GetText(), "受信失敗" }, new[] { li.SubItems[1].Text, li.SubItems[2].Text });
+                Assert.Equal("LOG02", li.ImageKey);
+                Assert.True(li.Font.Bold);
+                Assert.False(view.Items[0].Font.Bold);
+
+                li.Selected = true;
+                Assert.Equal("詳細", FormDriver.Get<TextBox>(dlg, "txtDetail").Text);
+
+                logs.ClearNewFlag();
+                Assert.False(li.Font.Bold);
+
+                // Closing only hides it, so FormMain can show the same window again.
+                dlg.Close();
+                Assert.False(dlg.IsDisposed || dlg.Visible);
+                dlg.Show();
+                Assert.True(dlg.Visible);
+            }
+        }
+
+        [Fact]
+        public void FormLoading_CancelButtonCancelsViewManagerToken()
+        {
+            using (var owner = new Form())
+            {
+                owner.Show();
+                var vm = new ViewManager(owner);
+                vm.Busy = true;
+                vm.IsUseCancel = true;
+                var loading = (FormLoading)typeof(ViewManager)
+                    .GetField("loadingDlg", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(vm);
+                FormDriver.Click(loading, "btnCancel");
+                Assert.True(vm.CancellationToken.IsCancellationRequested);
+                vm.Busy = false;
+                loading.Dispose();
+            }
+        }
+    }
+}
