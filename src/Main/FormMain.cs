@@ -520,7 +520,8 @@ namespace DML2.Main
 
             // The row indexes are taken once, before the background task. The removal works on
             // this snapshot, not on a later selection.
-            var indexes = cGridView.SelectedRowIndexes;
+            // Highest first, so removing one chunk leaves the indexes of the later chunks valid.
+            var indexes = cGridView.SelectedRowIndexes.OrderByDescending(x => x).ToArray();
             var selectedCount = indexes.Length;
 
             // An empty selection shows an error and does nothing. The wait cursor is reset on both
@@ -549,9 +550,7 @@ namespace DML2.Main
                             var csvBuf = cGridView.AttachedCsvBuf;
                             var i = 0;
 
-                            // Indexes are removed 1000 at a time to update progress. Whether the
-                            // indexes in later chunks stay valid after earlier removals depends on
-                            // RemoveRange.
+                            // Indexes are removed 1000 at a time to update progress.
                             while (i < indexes.Length)
                             {
                                 var maxNums = 1000;
