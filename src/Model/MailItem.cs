@@ -50,7 +50,8 @@ namespace DML2.Model
             this.From = mimeMsg.From[0].ToString();
             this.Subject = mimeMsg.Subject;
             // Takes the plain-text part only; this may be null for mails with no such part.
-            this.Body = mimeMsg.GetTextBody(MimeKit.Text.TextFormat.Text);
+            // Line breaks are made CRLF, as the data-mail parsers split on CRLF (MimeKit gives LF under Mono).
+            this.Body = mimeMsg.GetTextBody(MimeKit.Text.TextFormat.Text)?.Replace("\r\n", "\n").Replace("\n", "\r\n");
             // Uses the Date header, not the time of receipt.
             this.SendTime = mimeMsg.Date;
         }
