@@ -27,7 +27,7 @@ namespace DML2.Forms
         private void btnOK_Click(object sender, EventArgs e)
         {
             Subject = txtSubject.Text;
-            Body = txtBody.Text;
+            Body = txtBody.Text.Replace("\r\n", "\n").Replace("\n", "\r\n");
             DialogResult = DialogResult.OK;
         }
 

@@ -1,6 +1,8 @@
 // Stand-in for the Windows Script Host shell object (COM class WshShell), which does not exist
 // under Mono. CreateShortcut returns a shortcut whose Save writes a small text file at FullName
-// naming the target and the working folder, in place of a Windows .lnk file.
+// naming the target and the working folder, in place of a Windows .lnk file. Under Mono the
+// Startup folder is empty, so FullName is the bare file name and the file lands in the working
+// folder.
 using System.IO;
 
 namespace IWshRuntimeLibrary

@@ -18,7 +18,6 @@ int32_t GetWindowRect(intptr_t hwnd, RECT *rect) { memset(rect, 0, sizeof(*rect)
 
 /* user32.dll: FormMain's close button */
 intptr_t GetSystemMenu(intptr_t hwnd, int32_t revert) { return 0; }
-int32_t GetMenuItemCount(intptr_t menu) { return 0; }
 int32_t DrawMenuBar(intptr_t hwnd) { return 1; }
 int32_t RemoveMenu(intptr_t menu, uint32_t position, uint32_t flags) { return 1; }
 

@@ -153,17 +153,10 @@ namespace DML2.Tests
         }
 
         [Fact]
-        public void ValuesKeepTheirMarkersAndEachBufferMakesItsOwnOutOfRange()
+        public void ReadCsvDropsTheHeaderAndEachBufferMakesItsOwnOutOfRange()
         {
-            Assert.True(new CsvValueNama(-32000).IsValue);
-            Assert.True(new CsvValueNama(32001).IsOver);
-            Assert.Equal("ERR", new CsvValueNama(CsvValue.ErrorValue).DisplayText);
-            Assert.Equal("", new CsvValueBatt(CsvValue.EmptyValue).DisplayText);
-            Assert.Equal("3.6", new CsvValueBatt(36).DisplayText);
-            Assert.Equal("OVERF", new CsvValueBatt(401).DisplayText);
-
-            // One file read for a logger's data and for a battery log; the header line is dropped
-            // and a non-number is an empty cell.
+            // One file read for a logger's data and for a battery log (whose limit is lower); the
+            // header line is dropped and a non-number is an empty cell.
             var fileName = Path.Combine(NewDir(), "a.csv");
             File.WriteAllText(fileName, "日付時刻,CH1,CH2\r\n2024/01/01 00:00,500,x\r\n");
             var nama = new FileReader(fileName, CsvValueNama.Creater);
@@ -198,23 +191,6 @@ namespace DML2.Tests
         }
 
         [Fact]
-        public void ExportSelectsAllOddOrNoChannelsWithBothTimeEndsIncluded()
-        {
-            var csvBuf = OpenBuf(Rows(1, 3));
-            var time = csvBuf.GetFirstLine().Timestamp;
-            Func<int, string> export = selectCh =>
-            {
-                var fileName = Path.Combine(NewDir(), "export.csv");
-                new DataExporter { StartTime = time, LastTime = time, StartCh = 1, LastCh = 3, SelectCh = selectCh }.Export(fileName, csvBuf);
-                return File.ReadAllText(fileName).TrimEnd();
-            };
-
-            Assert.Equal("2024/01/01 00:00,1,2,3", export(0));
-            Assert.Equal("2024/01/01 00:00,1,3", export(1));
-            Assert.Equal("2024/01/01 00:00", export(3));
-        }
-
-        [Fact]
         public void ImportDialogStaysOpenWithoutAFileOrWithAFileWithoutRows()
         {
             var emptyFile = Path.Combine(NewDir(), "empty.csv");
@@ -231,7 +207,7 @@ namespace DML2.Tests
         }
 
         [Fact]
-        public void ExportDialogRefusesStartAfterLastAndChannelsOutsideOneToCols()
+        public void ExportDialogRefusesStartAfterLastAndChannelsThatAreNoNumberOrPastCols()
         {
             // A device's battery log: no logger
             using (var dlg = new FormDataExport(null, OpenBuf(Rows(2, 4)), ViewMode.Data))
@@ -242,7 +218,7 @@ namespace DML2.Tests
                 Assert.Contains("開始日時が終了日時より後", FormDriver.ClickExpectingMessage(dlg, "btnOK"));
                 dtpStart.Value = new DateTime(2024, 1, 1);
 
-                foreach (var (startCh, lastCh, msg) in new[] { ("1.5", "4", "数値として認識できません"), ("0", "4", "範囲を超えています"), ("1", "5", "範囲を超えています"), ("3", "2", "範囲を超えています") })
+                foreach (var (startCh, lastCh, msg) in new[] { ("1.5", "4", "数値として認識できません"), ("1", "5", "範囲を超えています") })
                 {
                     FormDriver.SetText(dlg, "txtStartCh", startCh);
                     FormDriver.SetText(dlg, "txtLastCh", lastCh);

@@ -172,59 +172,94 @@ namespace DML2.Tests
             Assert.NotNull(Sys.Instance.DmList.GetItem("DMD0001"));
         }
 
-        [Fact]
-        public void Edit_IsSavedAndReadBackByMailBuf()
+        /// <summary>Selects the folder's node in the main window's tree; returns the mail list it fills.</summary>
+        private static ListViewMail ShowFolder(FormMain main, string nodeName)
         {
-            var dir = MailServer.InitSys();
-            var buf = Sys.Instance.MailBufOther;
-            buf.Add(new MailItem { MailType = MailType.Recv, From = "a@example.com", Subject = "old", Body = "old body" });
-            buf.Save();
-            buf.Open();     // as the mail list shows it
-            var item = buf.GetEnum().Single();
+            var tree = FormDriver.Get<TreeViewMain>(main, "cTViewMain");
+            tree.SelectedNode = tree.Nodes[nodeName];
+            return FormDriver.Get<ListViewMail>(main, "cLViewMail");
+        }
 
-            using (var dlg = new FormMailEdit(item))
+        /// <summary>Selects the listed mails of these subjects only.</summary>
+        private static void Select(ListViewMail list, params string[] subjects)
+        {
+            foreach (ListViewItem li in list.Items)
             {
-                dlg.Show();
-                Assert.Equal("old body", FormDriver.Get<TextBox>(dlg, "txtBody").Text);
-                FormDriver.SetText(dlg, "txtSubject", "new");
-                FormDriver.SetText(dlg, "txtBody", "line1\r\nline2");
-                FormDriver.Click(dlg, "btnOK");
-
-                // As cMenuMailEdit_Click.
-                item.Subject = dlg.Subject;
-                item.Body = dlg.Body;
-                buf.OnItemModified(item);
-                buf.Save();
+                li.Selected = subjects.Contains(((MailItem)li.Tag).Subject);
             }
-
-            var readBack = new MailBuf(MailBufType.Other, "", Path.Combine(dir, "MailOther.xml"));
-            readBack.Open();
-            var mail = readBack.GetEnum().Single();
-            Assert.Equal(new[] { "new", "line1\r\nline2" }, new[] { mail.Subject, mail.Body });
         }
 
         [Fact]
-        public void Reload_SortsAStoredMailAgain()
+        public void View_TheSelectedMailsAddressAndBodyFillTheBodyPane()
+        {
+            MailServer.InitSys();
+            MailServer.Drop("someone@example.com", "First", "first body\r\n");
+            MailServer.Drop("someone@example.com", "Second", "second body\r\n");
+            Recv();
+
+            using (var main = FormDriver.ShowMain())
+            {
+                Select(ShowFolder(main, "DirOther"), "First");
+                var body = FormDriver.Get<TextBox>(main, "cTextBody").Text;
+                Assert.Contains("TO：dml2@localhost", body);
+                Assert.Contains("first body", body);
+                Assert.DoesNotContain("second body", body);
+                main.Close();
+            }
+        }
+
+        [Fact]
+        public void EditAndReload_ARetypedFailedMailIsSavedThenSortedIntoItsDevice()
         {
             var dir = MailServer.InitSys();
-            var buf = Sys.Instance.MailBufFail;
-            buf.Add(new MailItem { MailType = MailType.Recv, From = "dm0001@example.com", Subject = DataSubject, Body = DataBody });
-            buf.Save();
-            buf.Open();
+            Sys.Instance.MailBufFail.Add(new MailItem { MailType = MailType.Recv, From = "dm0001@example.com", Subject = DataSubject, Body = "garbage\r\n" });
+            Sys.Instance.MailBufFail.Save();
 
-            // As cMenuMailReload_Click, with all mails of the folder selected.
-            var selected = buf.GetEnum().ToArray();
-            var sorter = new MailSorter(Sys.Instance);
-            buf.RemoveRange(selected);
-            foreach (var item in selected)
+            using (var main = FormDriver.ShowMain())
             {
-                sorter.Sort(item);
+                ShowFolder(main, "DirFail");    // its only mail is selected
+                // The body retyped; a multi-line TextBox under Mono gives typed line breaks as LF.
+                Assert.Equal(1, FormDriver.Answer("FormMailEdit", dlg =>
+                {
+                    FormDriver.SetText(dlg, "txtBody", DataBody.Replace("\r\n", "\n"));
+                    FormDriver.Click(dlg, "btnOK");
+                }, () => FormDriver.Raise(main, "cMenuMailEdit_Click")));
+                var saved = new MailBuf(MailBufType.Fail, "", Path.Combine(dir, "MailFail.xml"));
+                saved.Open();
+                Assert.Equal(DataBody, saved.GetEnum().Single().Body);
+
+                Assert.Equal(1, FormDriver.Answer("MessageBoxForm", FormDriver.Yes, () => FormDriver.Raise(main, "cMenuMailReload_Click")));
+                main.Close();
             }
-            sorter.Save();
 
             Sys.Instance.Init(dir);
             Assert.Equal(0, Sys.Instance.MailBufFail.Nums);
             Assert.Equal(1, Sys.Instance.DmList.GetItem("DMD0001").MailBufRecv.Nums);
+            Assert.Equal("DMD0001-TM01A", Sys.Instance.TmList.GetItem("T0001", TmBlock.A).ConnectCode);
+        }
+
+        [Fact]
+        public void Delete_TheSelectedMailsAreGoneFromTheFolderAndItsFile()
+        {
+            var dir = MailServer.InitSys();
+            foreach (var subject in new[] { "a", "b", "c" })
+            {
+                Sys.Instance.MailBufOther.Add(new MailItem { MailType = MailType.Recv, From = "x@example.com", Subject = subject, Body = subject });
+            }
+            Sys.Instance.MailBufOther.Save();
+
+            using (var main = FormDriver.ShowMain())
+            {
+                var list = ShowFolder(main, "DirOther");
+                Select(list, "a", "c");
+                Assert.Equal(1, FormDriver.Answer("MessageBoxForm", FormDriver.Yes, () => FormDriver.Raise(main, "cMenuMailDel_Click")));
+                Assert.Equal("b", ((MailItem)list.Items.Cast<ListViewItem>().Single().Tag).Subject);
+                main.Close();
+            }
+
+            var readBack = new MailBuf(MailBufType.Other, "", Path.Combine(dir, "MailOther.xml"));
+            readBack.Open();
+            Assert.Equal("b", readBack.GetEnum().Single().Subject);
         }
 
         [Fact]
@@ -247,8 +282,10 @@ namespace DML2.Tests
             due.Lock(false);
             tick(due);
             Assert.Equal(1, calls);     // raised once unlocked
+            var minute = due.LastTime;
             tick(due);
-            Assert.Equal(1, calls);     // once a minute
+            // Once a minute: raised again only if the clock's minute has turned meanwhile.
+            Assert.Equal(due.LastTime == minute ? 1 : 2, calls);
         }
     }
 }

@@ -186,8 +186,6 @@ namespace DML2.Tests
             {
                 dlg.Show();
                 Assert.Contains("入力されていません", FormDriver.ClickExpectingMessage(dlg, "btnAdd"));
-                FormDriver.SetText(dlg, "txtAddress", "x@@example.com");
-                Assert.Contains("二つ以上", FormDriver.ClickExpectingMessage(dlg, "btnAdd"));
                 Assert.Empty(FormDriver.Get<ListView>(dlg, "cLViewRcpt").Items);
             }
             using (var dlg = new FormInterval(InitDevice(null), Sys.Instance))

@@ -3,7 +3,6 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using DML2.AppSettings;
 using DML2.Enums;
 using DML2.Forms;
 using DML2.Main;
@@ -25,34 +24,16 @@ namespace DML2.Tests
         }
 
         [Fact]
-        public void DataDirSelect_ChosenFolderIsSavedAndLoadedBack()
+        public void DataDirSelect_RefusesAnEmptyOrMissingFolder()
         {
-            string dir = NewDir();
-            var settings = new SysSettings();
-            string old = settings.LoadDataDir();
-            var dlg = new FormDataDirSelect();
-            try
+            using (var dlg = new FormDataDirSelect())
             {
                 dlg.Show();
-                // Empty or missing folders are refused and the dialog stays open.
                 FormDriver.SetText(dlg, "txtDataDir", "");
                 Assert.Contains("指定してください", FormDriver.ClickExpectingMessage(dlg, "btnOK"));
-                FormDriver.SetText(dlg, "txtDataDir", Path.Combine(dir, "none"));
+                FormDriver.SetText(dlg, "txtDataDir", Path.Combine(NewDir(), "none"));
                 Assert.Contains("存在しません", FormDriver.ClickExpectingMessage(dlg, "btnOK"));
                 Assert.Equal(DialogResult.None, dlg.DialogResult);
-
-                FormDriver.SetText(dlg, "txtDataDir", dir);
-                FormDriver.Click(dlg, "btnOK");
-                Assert.Equal(DialogResult.OK, dlg.DialogResult);
-
-                // As Program.AppStart: save the choice, and the next start reads it back.
-                settings.SaveDataDir(dlg.DataDir);
-                Assert.Equal(dir, new SysSettings().LoadDataDir());
-            }
-            finally
-            {
-                dlg.Dispose();
-                settings.SaveDataDir(old);
             }
         }
 

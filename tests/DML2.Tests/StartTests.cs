@@ -13,38 +13,37 @@ using Xunit;
 namespace DML2.Tests
 {
     /// <summary>
-    /// Jobs 1 and 2: the first start on a fresh folder and the main window built over it.
+    /// Jobs 1 and 2: the first start on a fresh folder and the main window built over it; the main
+    /// window's data folder change (4), start-up shortcut (26) and about (28).
     /// </summary>
     public class StartTests
     {
-        [Fact]
-        public void FirstStart_CreatesFilesAndLogs_ThenMainWindowShowsTheFolder()
+        private static string NewDir()
         {
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        [Fact]
+        public void FirstStart_CreatesFilesAndLogs_ThenMainWindowShowsTheFolder()
+        {
+            string dir = NewDir();
             var settings = new SysSettings();
             string old = settings.LoadDataDir();
             settings.SaveDataDir("");
             try
             {
                 // The first start asks for the data folder: the user types it and clicks OK.
-                var timer = new Timer { Interval = 100 };
-                timer.Tick += (s, e) =>
-                {
-                    var dlg = Application.OpenForms.OfType<FormDataDirSelect>().FirstOrDefault();
-                    if (dlg == null || !dlg.Visible)
-                    {
-                        return;
-                    }
-                    timer.Stop();
-                    FormDriver.SetText(dlg, "txtDataDir", dir);
-                    FormDriver.Click(dlg, "btnOK");
-                };
-                timer.Start();
                 var appStart = typeof(Sys).Assembly.GetType("DML2.Program")
                     .GetMethod("AppStart", BindingFlags.Static | BindingFlags.NonPublic);
-                Assert.True((bool)appStart.Invoke(null, null));
-                timer.Dispose();
+                bool started = false;
+                FormDriver.Answer("FormDataDirSelect", dlg =>
+                {
+                    FormDriver.SetText(dlg, "txtDataDir", dir);
+                    FormDriver.Click(dlg, "btnOK");
+                }, () => started = (bool)appStart.Invoke(null, null));
+                Assert.True(started);
 
                 Assert.Equal(dir, settings.LoadDataDir());
                 Assert.Equal(dir, Sys.Instance.DataDir);
@@ -58,9 +57,8 @@ namespace DML2.Tests
                 Sys.Instance.DmList.Add(new DmItem("123456"));
                 Sys.Instance.DmList.Save();
                 Sys.Instance.Init(dir);
-                using (var main = new FormMain())
+                using (var main = FormDriver.ShowMain())
                 {
-                    main.Show();
                     var tree = FormDriver.Get<TreeViewMain>(main, "cTViewMain");
                     Assert.Equal(new[] { "メール端末", "未所属ロガー", "認識失敗メール (0)", "その他メール (0)" },
                         tree.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray());
@@ -73,6 +71,66 @@ namespace DML2.Tests
             {
                 settings.SaveDataDir(old);
             }
+        }
+
+        [Fact]
+        public void ChangeDir_ForgetsTheFolderAndClosesTheMainWindow()
+        {
+            var settings = new SysSettings();
+            string old = settings.LoadDataDir();
+            string dir = NewDir();
+            settings.SaveDataDir(dir);
+            Sys.Instance.Init(dir);
+            try
+            {
+                var main = FormDriver.ShowMain();
+                Assert.Equal(1, FormDriver.Answer("FormDataDirChange", dlg => FormDriver.Click(dlg, "btnOK"),
+                    () => FormDriver.Raise(main, "cMenuFileChangeDir_Click")));
+
+                Assert.Equal("", new SysSettings().LoadDataDir());
+                Assert.True(main.IsDisposed);
+            }
+            finally
+            {
+                settings.SaveDataDir(old);
+            }
+        }
+
+        [Fact]
+        public void StartUp_WritesAShortcutNamingTheProgramAndItsFolder()
+        {
+            Sys.Instance.Init(NewDir());
+            // Mono's Startup folder is empty: the shortcut lands in the working folder.
+            var link = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Startup), "DataMailer2.lnk");
+            File.Delete(link);
+            using (var main = FormDriver.ShowMain())
+            {
+                // The question, then the completion notice.
+                Assert.Equal(2, FormDriver.Answer("MessageBoxForm", FormDriver.Yes, () => FormDriver.Raise(main, "cMenuToolStartUp_Click")));
+                main.Close();
+            }
+
+            var text = File.ReadAllText(link);
+            Assert.Contains(Application.ExecutablePath, text);
+            Assert.Contains(Application.StartupPath, text);
+        }
+
+        [Fact]
+        public void About_ShowsTheProductNameAndVersion()
+        {
+            Sys.Instance.Init(NewDir());
+            string[] texts = null;
+            using (var main = FormDriver.ShowMain())
+            {
+                FormDriver.Answer("FormAbout", dlg =>
+                {
+                    texts = new[] { FormDriver.Get<Label>(dlg, "lblProduct").Text, FormDriver.Get<Label>(dlg, "lblVersion").Text };
+                    FormDriver.Click(dlg, "btnOK");
+                }, () => FormDriver.Raise(main, "cMenuHelpAbout_Click"));
+                main.Close();
+            }
+
+            Assert.Equal(new[] { "DataMailer2", "バージョン " + Sys.Instance.VersionText }, texts);
         }
     }
 }
