@@ -16,13 +16,6 @@ namespace DML2.Tests
     /// </summary>
     public class DataTests
     {
-        private static string NewDir()
-        {
-            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(dir);
-            return dir;
-        }
-
         /// <summary>Rows an hour apart from 2024/01/01 00:00; row r, channel c holds r * 10 + c.</summary>
         private static CsvLine[] Rows(int rows, int cols)
         {
@@ -34,7 +27,7 @@ namespace DML2.Tests
         /// <summary>An open buffer holding the rows, as the grid shows it.</summary>
         private static CsvBuf OpenBuf(CsvLine[] rows)
         {
-            var csvBuf = new CsvBuf(CsvValueNama.Creater, NewDir(), "NamaData.csv");
+            var csvBuf = new CsvBuf(CsvValueNama.Creater, FormDriver.NewDir(), "NamaData.csv");
             csvBuf.Open();
             csvBuf.AddRange(rows);
             return csvBuf;
@@ -50,11 +43,11 @@ namespace DML2.Tests
         [Fact]
         public void SdCardFileAddedToALoggerIsThereAfterReopen()
         {
-            Sys.Instance.Init(NewDir());
+            Sys.Instance.Init(FormDriver.NewDir());
             Sys.Instance.TmList.Add(new TmItem("001234", TmBlock.A));
             Sys.Instance.TmList.Save();
             // The card: <drive>/<serial number>/ﾅﾏ/<file named with its block>.csv
-            var namaDir = Path.Combine(NewDir(), "001234", "ﾅﾏ");
+            var namaDir = Path.Combine(FormDriver.NewDir(), "001234", "ﾅﾏ");
             Directory.CreateDirectory(namaDir);
             var fileName = Path.Combine(namaDir, "DATA_A.csv");
             File.WriteAllText(fileName, "\"2024/01/01 00:00\",1,2\r\n\"2024/01/01 01:00\",11,12\r\n");
@@ -77,11 +70,11 @@ namespace DML2.Tests
         public void ImportOfAnExportedFileGivesTheSameRowsBack()
         {
             var src = OpenBuf(Rows(3, 2));
-            var fileName = Path.Combine(NewDir(), "export.csv");
+            var fileName = Path.Combine(FormDriver.NewDir(), "export.csv");
             var exporter = new DataExporter { StartTime = DateTime.MinValue, LastTime = DateTime.MaxValue, StartCh = 1, LastCh = 2, IsUseHeader = true };
             Assert.Equal("", exporter.Export(fileName, src));
 
-            Sys.Instance.Init(NewDir());
+            Sys.Instance.Init(FormDriver.NewDir());
             Sys.Instance.TmList.Add(new TmItem("2001", TmBlock.None));
             Sys.Instance.TmList.Save();
             var csvBuf = Sys.Instance.TmList.GetItem("2001", TmBlock.None).CsvBufNama;
@@ -109,7 +102,7 @@ namespace DML2.Tests
         public void ExportWritesTheChosenTimeRangeEvenChannelsAndHeader()
         {
             var srcCsv = OpenBuf(Rows(4, 4));
-            var fileName = Path.Combine(NewDir(), "export.csv");
+            var fileName = Path.Combine(FormDriver.NewDir(), "export.csv");
 
             // cMenuDataExport_Click: the dialog opens on the whole buffer, the start is moved on an hour
             using (var dlg = new FormDataExport(new TmItem("2001", TmBlock.None), srcCsv, ViewMode.Data))
@@ -137,7 +130,7 @@ namespace DML2.Tests
         [Fact]
         public void DeletedRowsAreGoneAfterReopen()
         {
-            var dir = NewDir();
+            var dir = FormDriver.NewDir();
             var csvBuf = new CsvBufNama(dir);
             csvBuf.Open();
             csvBuf.AddRange(Rows(5, 1));
@@ -157,7 +150,7 @@ namespace DML2.Tests
         {
             // One file read for a logger's data and for a battery log (whose limit is lower); the
             // header line is dropped and a non-number is an empty cell.
-            var fileName = Path.Combine(NewDir(), "a.csv");
+            var fileName = Path.Combine(FormDriver.NewDir(), "a.csv");
             File.WriteAllText(fileName, "日付時刻,CH1,CH2\r\n2024/01/01 00:00,500,x\r\n");
             var nama = new FileReader(fileName, CsvValueNama.Creater);
             var batt = new FileReader(fileName, CsvValueBatt.Creater);
@@ -172,7 +165,7 @@ namespace DML2.Tests
         [Fact]
         public void AFullLoggerBufferMovesItsWholeOldestMonthToABackupFile()
         {
-            var dir = NewDir();
+            var dir = FormDriver.NewDir();
             var csvBuf = new CsvBufNama(dir);
             // Three rows in December 2023, then enough hourly rows to pass MaxRows by one
             var december = new[] { 1, 15, 31 }.Select(d => new DateTime(2023, 12, d));
@@ -193,10 +186,10 @@ namespace DML2.Tests
         [Fact]
         public void ImportDialogStaysOpenWithoutAFileOrWithAFileWithoutRows()
         {
-            var emptyFile = Path.Combine(NewDir(), "empty.csv");
+            var emptyFile = Path.Combine(FormDriver.NewDir(), "empty.csv");
             File.WriteAllText(emptyFile, "日付時刻,CH1\r\n");
 
-            using (var dlg = new FormDataImport(new CsvBuf(CsvValueNama.Creater, NewDir(), "NamaData.csv")))
+            using (var dlg = new FormDataImport(new CsvBuf(CsvValueNama.Creater, FormDriver.NewDir(), "NamaData.csv")))
             {
                 dlg.Show();
                 Assert.Contains("ファイルが選択されていません", FormDriver.ClickExpectingMessage(dlg, "btnOK"));

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -17,6 +18,14 @@ namespace DML2.Tests
     /// </summary>
     public static class FormDriver
     {
+        /// <summary>A new, empty folder under the temp folder: a data folder, a card or an export target.</summary>
+        public static string NewDir()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
         /// <summary>The dialog's control of that field name.</summary>
         public static T Get<T>(Form form, string name) where T : class
         {

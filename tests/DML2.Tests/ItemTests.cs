@@ -18,9 +18,7 @@ namespace DML2.Tests
         /// <summary>Sys opened on a new, empty data folder.</summary>
         private static Sys NewSys()
         {
-            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(dir);
-            Sys.Instance.Init(dir);
+            Sys.Instance.Init(FormDriver.NewDir());
             return Sys.Instance;
         }
 

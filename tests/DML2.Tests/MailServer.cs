@@ -27,8 +27,7 @@ namespace DML2.Tests
         /// </summary>
         public static string InitSys()
         {
-            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(dir);
+            var dir = FormDriver.NewDir();
             Sys.Instance.Init(dir);
 
             var account = Sys.Instance.MailAccount;

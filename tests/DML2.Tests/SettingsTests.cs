@@ -17,17 +17,10 @@ namespace DML2.Tests
     /// </summary>
     public class SettingsTests
     {
-        private static string NewDir()
-        {
-            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(dir);
-            return dir;
-        }
-
         [Fact]
         public void MailAccountDialog_SavesAndReloads()
         {
-            var dir = NewDir();
+            var dir = FormDriver.NewDir();
             var item = new MailAccount(dir);
             using (var dlg = new FormMailAccount(item))
             {
@@ -80,7 +73,7 @@ namespace DML2.Tests
         [Fact]
         public void ConfigDialog_SavesAndReloadsWithRecipients()
         {
-            var dir = NewDir();
+            var dir = FormDriver.NewDir();
             var item = new Config(dir);
             item.AlertMailRecipients = new[] { new MailRecipient(AddressType.To, "old@example.com") };
             using (var dlg = new FormConfig(item))
@@ -125,7 +118,7 @@ namespace DML2.Tests
         /// <summary>A device with a Normal logger on CH01 and a block A/B pair on CH02.</summary>
         private static DmItem InitDevice(string mailAddress)
         {
-            Sys.Instance.Init(NewDir());
+            Sys.Instance.Init(FormDriver.NewDir());
             var dm = new DmItem("900001") { MailAddress = mailAddress, DeviceName = "OLDNAME" };
             Sys.Instance.DmList.Add(dm);
             Sys.Instance.TmList.Add(new TmItem("800001", TmBlock.None) { ConnectDmID = dm.DmID, ConnectTmNum = 1, Interval = 10 });
@@ -172,7 +165,7 @@ namespace DML2.Tests
         [Fact]
         public void InputChecks_RejectBadAddressPortAndWideName()
         {
-            using (var dlg = new FormMailAccount(new MailAccount(NewDir())))
+            using (var dlg = new FormMailAccount(new MailAccount(FormDriver.NewDir())))
             {
                 dlg.Show();
                 FormDriver.SetText(dlg, "txtFromAddress", "a@b@example.com");
@@ -182,7 +175,7 @@ namespace DML2.Tests
                 Assert.Contains("設定範囲", FormDriver.ClickExpectingMessage(dlg, "btnOK"));
                 Assert.NotEqual(DialogResult.OK, dlg.DialogResult);
             }
-            using (var dlg = new FormConfig(new Config(NewDir())))
+            using (var dlg = new FormConfig(new Config(FormDriver.NewDir())))
             {
                 dlg.Show();
                 Assert.Contains("入力されていません", FormDriver.ClickExpectingMessage(dlg, "btnAdd"));

@@ -16,13 +16,6 @@ namespace DML2.Tests
     /// </summary>
     public class StartDialogTests
     {
-        private static string NewDir()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(dir);
-            return dir;
-        }
-
         [Fact]
         public void DataDirSelect_RefusesAnEmptyOrMissingFolder()
         {
@@ -31,7 +24,7 @@ namespace DML2.Tests
                 dlg.Show();
                 FormDriver.SetText(dlg, "txtDataDir", "");
                 Assert.Contains("指定してください", FormDriver.ClickExpectingMessage(dlg, "btnOK"));
-                FormDriver.SetText(dlg, "txtDataDir", Path.Combine(NewDir(), "none"));
+                FormDriver.SetText(dlg, "txtDataDir", Path.Combine(FormDriver.NewDir(), "none"));
                 Assert.Contains("存在しません", FormDriver.ClickExpectingMessage(dlg, "btnOK"));
                 Assert.Equal(DialogResult.None, dlg.DialogResult);
             }
@@ -40,7 +33,7 @@ namespace DML2.Tests
         [Fact]
         public void FormLog_ListsLogsAndFollowsAddFromWorkerThread()
         {
-            var logs = new LogList(NewDir());
+            var logs = new LogList(FormDriver.NewDir());
             logs.Add(LogType.Info, LogLevel.Info, "起動", "");
             logs.ClearNewFlag();
             using (var dlg = new FormLog(new ImageList()))

@@ -18,17 +18,10 @@ namespace DML2.Tests
     /// </summary>
     public class StartTests
     {
-        private static string NewDir()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(dir);
-            return dir;
-        }
-
         [Fact]
         public void FirstStart_CreatesFilesAndLogs_ThenMainWindowShowsTheFolder()
         {
-            string dir = NewDir();
+            string dir = FormDriver.NewDir();
             var settings = new SysSettings();
             string old = settings.LoadDataDir();
             settings.SaveDataDir("");
@@ -78,7 +71,7 @@ namespace DML2.Tests
         {
             var settings = new SysSettings();
             string old = settings.LoadDataDir();
-            string dir = NewDir();
+            string dir = FormDriver.NewDir();
             settings.SaveDataDir(dir);
             Sys.Instance.Init(dir);
             try
@@ -99,7 +92,7 @@ namespace DML2.Tests
         [Fact]
         public void StartUp_WritesAShortcutNamingTheProgramAndItsFolder()
         {
-            Sys.Instance.Init(NewDir());
+            Sys.Instance.Init(FormDriver.NewDir());
             // Mono's Startup folder is empty: the shortcut lands in the working folder.
             var link = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Startup), "DataMailer2.lnk");
             File.Delete(link);
@@ -118,7 +111,7 @@ namespace DML2.Tests
         [Fact]
         public void About_ShowsTheProductNameAndVersion()
         {
-            Sys.Instance.Init(NewDir());
+            Sys.Instance.Init(FormDriver.NewDir());
             string[] texts = null;
             using (var main = FormDriver.ShowMain())
             {
