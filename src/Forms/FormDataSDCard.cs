@@ -209,6 +209,7 @@ namespace DML2.Forms
                 return;
 
             cLViewFile.Items.Clear();
+            txtDetail.Text = "";
 
             var lv = cLViewFile;
             var nameDirInfo = new DirectoryInfo(GetNamaDirectoryPath());

@@ -95,14 +95,17 @@ namespace DML2.Forms
 
         private void btnOrderBySerialNum_Click(object sender, EventArgs e)
         {
-            // Assigning a sorter sorts the list straight away.
+            // Assigning a sorter sorts the list straight away; it is taken off again so that a
+            // later Up or Down move is not sorted back.
             cLView.ListViewItemSorter = new SerialNumSorter();
+            cLView.ListViewItemSorter = null;
             cLView.Focus();
         }
 
         private void btnOrderByName_Click(object sender, EventArgs e)
         {
             cLView.ListViewItemSorter = new NameSorter();
+            cLView.ListViewItemSorter = null;
             cLView.Focus();
         }
 

@@ -20,11 +20,11 @@ namespace IWshRuntimeLibrary {
 		/// The getter and setter carry the same DispId as the property, because COM dispatches
 		/// through that number.
 		/// </summary>
-		[DispId(0x3eb)]
+		[DispId(0x3ed)]
 		string TargetPath {
-			[DispId(0x3eb), MethodImpl(MethodImplOptions.InternalCall)][return: MarshalAs(UnmanagedType.BStr)]
+			[DispId(0x3ed), MethodImpl(MethodImplOptions.InternalCall)][return: MarshalAs(UnmanagedType.BStr)]
 			get;
-			[DispId(0x3eb), MethodImpl(MethodImplOptions.InternalCall)]
+			[DispId(0x3ed), MethodImpl(MethodImplOptions.InternalCall)]
 			[param: In, MarshalAs(UnmanagedType.BStr)]
 			set;
 		}

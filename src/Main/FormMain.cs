@@ -2324,7 +2324,9 @@ namespace DML2.Main
             if (value)
             {
                 //無効にした「閉じるボタン」有効
-                DrawMenuBar(GetSystemMenu(this.Handle, true));
+                // DrawMenuBar takes the window handle; GetSystemMenu with true only resets the menu.
+                GetSystemMenu(this.Handle, true);
+                DrawMenuBar(this.Handle);
             }
             else
             {
@@ -2333,7 +2335,7 @@ namespace DML2.Main
                 // 0xF060 is SC_CLOSE. Flag 0 is MF_BYCOMMAND, so the close item is removed by its
                 // command ID and not by position.
                 RemoveMenu(hmenu, 0xF060, 0x00000000);//削除
-                DrawMenuBar(hmenu);//描画
+                DrawMenuBar(this.Handle);//描画
             }
         }
 

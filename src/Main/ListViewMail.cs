@@ -68,9 +68,9 @@ namespace DML2.Main
                 for (int i = 0; i < e.MailItemList.Length; i++)
                 {
                     ListViewItem li = this.GetListViewItem(e.MailItemList[i]);
-                    // The loop stops at the first mail not shown here, so later mails in the same
-                    // batch stay in the list.
-                    if (li == null) return;
+                    // A mail not shown here is passed over; the later mails of the batch are still
+                    // removed.
+                    if (li == null) continue;
                     this.Items.Remove(li);
                 }
             };

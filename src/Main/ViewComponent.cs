@@ -311,6 +311,8 @@ namespace DML2.Main
         /// Select event of the next node.
         /// </summary>
         private TreeNode nodePreSelect;
+        /// <summary>One bold font for every mail device node.</summary>
+        private Font boldFont;
 
         /// <summary>
         /// NodeClickイベント
@@ -719,7 +721,7 @@ namespace DML2.Main
                 Text = new DmItemViewer(dm).NodeText,
                 ImageKey = "DMITEM",
                 SelectedImageKey = "DMITEM",
-                NodeFont = new Font(Font, FontStyle.Bold),
+                NodeFont = boldFont ?? (boldFont = new Font(Font, FontStyle.Bold)),
                 Tag = new NodeInfo(NodeType.DmItem, dm)
             };
             GetDmRootNode().Nodes.Add(node);
@@ -1023,11 +1025,16 @@ namespace DML2.Main
             // The function runs on a thread-pool thread and must not touch controls; Busy is set
             // before the call so the dialog and token are ready first.
             CurrentTask = Task.Run(func);
-            string res = await CurrentTask;
-            // If the function throws, the await rethrows and this line is skipped, so Busy stays
-            // true and the dialog stays shown.
-            Busy = false;
-            return res;
+            // If the function throws, the await rethrows it to the caller; Busy is still reset,
+            // so the dialog is hidden.
+            try
+            {
+                return await CurrentTask;
+            }
+            finally
+            {
+                Busy = false;
+            }
         }
 
         /// <summary>

@@ -37,11 +37,12 @@ namespace DML2.Model
 					if(
 						ss.Length >= 3 &&
 						int.TryParse(ss[0], out int i0) &&	// 年
-						int.TryParse(ss[1], out int i1)		// 月
+						int.TryParse(ss[1], out int i1) &&	// 月
+						i1 >= 1 && i1 <= 12
 					)
 					{
-						// An invalid month such as 13 throws here, and the catch below then stops
-						// the scan, so later files are not registered.
+						// A month outside 1..12, such as 13, is passed over above, so it cannot stop
+						// the scan of the later files.
 						Create(new DateTime(i0, i1, 1, 0, 0, 0));
 					}
 				}

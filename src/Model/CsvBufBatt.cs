@@ -107,9 +107,9 @@ namespace DML2.Model
 			}
 
 			// Opens the file only for the merge and closes it afterwards, so the buffer returns to
-			// standby and tempBuf is emptied.
+			// standby and tempBuf is emptied. Each row goes through Add, which keeps the cap.
 			base.Open();
-			AddRange(tempBuf.Values.ToArray());
+			foreach (var l in tempBuf.Values.ToArray()) { Add(l); }
 			base.Save();
 
 			this.GoToStandby();

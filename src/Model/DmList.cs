@@ -70,6 +70,7 @@ namespace DML2.Model
 
             // Removed from the list and announced before its directory is deleted.
             this.mainBuf.Remove(temp);
+            temp.ItemUpdated -= this.DmItem_ItemUpdated;
             this.OnItemRemoved(temp);
 
             temp.DeleteDirectory();
@@ -82,9 +83,9 @@ namespace DML2.Model
 
         public DmItem GetItem(string id)
         {
-            // Matches by substring, not equality, so a short id can return a different logger than
-            // Contains finds. An empty id matches the first item.
-            return this.mainBuf.FirstOrDefault(x => x.DmID.IndexOf(id) >= 0);
+            // Matches the whole DmID, or the serial number that MailSorter looks up, so an id that
+            // is part of another never finds that other item.
+            return this.mainBuf.FirstOrDefault(x => x.DmID == id || x.SerialNum == id);
         }
 
         public IEnumerable<DmItem> GetEnum()

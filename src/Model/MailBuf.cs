@@ -162,10 +162,13 @@ namespace DML2.Model
         /// </summary>
         public void Open()
         {
-            // Reading the file replaces the main list. Mails still in tempBuf are not merged here.
+            // Reading the file replaces the main list; mails still pending in tempBuf are appended
+            // and left modified, so the next Save writes them.
             this.LoadMainBuf();
+            this.mainBuf.AddRange(this.tempBuf);
             this.IsOpened = true;
-            this.IsModified = false;
+            this.IsModified = this.tempBuf.Count > 0;
+            this.tempBuf.Clear();
         }
 
         /// <summary>

@@ -103,6 +103,7 @@ namespace DML2.Model
             if (tmItem == null) return;
 
             mainBuf.Remove(tmItem);
+            tmItem.ItemUpdated -= TmItem_ItemUpdated;
 
             // ItemRemoved fires before the CSV directory is deleted, so handlers can still use the
             // directory.

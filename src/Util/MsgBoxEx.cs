@@ -9,6 +9,8 @@ namespace DML2.Util
     {
         private static IntPtr hOwner = IntPtr.Zero;
         private static IntPtr hHook = IntPtr.Zero;
+        // Held here, so the delegate handed to the native hook is not collected while it is set.
+        private static readonly Win32API.HOOKPROC hookProc = HookProc;
 
         public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
@@ -24,7 +26,7 @@ namespace DML2.Util
             // The CBT hook is installed on this thread only, just before the box opens, so its
             // first activation is the message box itself.
             hHook = Win32API.SetWindowsHookEx(
-                        Win32API.WH_CBT, HookProc, hInstance, threadId);
+                        Win32API.WH_CBT, hookProc, hInstance, threadId);
             return MessageBox.Show(owner, text, caption, buttons, icon, defaultButtons);
         }
 

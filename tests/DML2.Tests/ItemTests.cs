@@ -66,6 +66,8 @@ namespace DML2.Tests
         public void DeletedDeviceLeavesItsLoggersUnassignedAndDeletedLoggerIsGone()
         {
             var sys = NewSys();
+            // Listed first, and its id DM10011 holds DM1001: it is not the one deleted.
+            sys.DmList.Add(new DmItem("10011"));
             sys.DmList.Add(new DmItem("1001"));
             var tm1 = new TmItem("2001", TmBlock.None);
             var tm2 = new TmItem("2002", TmBlock.None);
@@ -87,7 +89,8 @@ namespace DML2.Tests
             sys.TmList.Save();
 
             sys.Init(sys.DataDir);
-            Assert.Equal(0, sys.DmList.Count);
+            Assert.Equal(new[] { "10011" }, sys.DmList.GetEnum().Select(x => x.SerialNum));
+            Assert.True(Directory.Exists(Path.Combine(sys.DataDir, "DM10011")));
             Assert.Equal(new[] { "2001" }, sys.TmList.GetDmConnectItems("").Select(x => x.SerialNum));
             Assert.False(Directory.Exists(Path.Combine(sys.DataDir, "DM1001")));
             Assert.False(Directory.Exists(Path.Combine(sys.DataDir, "TM2002")));
@@ -107,6 +110,9 @@ namespace DML2.Tests
             {
                 dlg.Show();
                 FormDriver.Click(dlg, "btnOrderByName");
+                // a, b, c; then c moved up by hand stays there: a, c, b.
+                FormDriver.Get<ListView>(dlg, "cLView").Items[2].Selected = true;
+                FormDriver.Click(dlg, "btnUp");
                 FormDriver.Click(dlg, "btnOK");
                 foreach (var item in dlg.OrderedArray)
                 {
@@ -116,7 +122,7 @@ namespace DML2.Tests
             }
 
             sys.Init(sys.DataDir);
-            Assert.Equal(new[] { "1002", "1003", "1001" }, sys.DmList.GetEnum().Select(x => x.SerialNum));
+            Assert.Equal(new[] { "1002", "1001", "1003" }, sys.DmList.GetEnum().Select(x => x.SerialNum));
         }
 
         [Fact]

@@ -209,6 +209,23 @@ namespace DML2.Tests
         }
 
         [Fact]
+        public void View_AMailAddedWhileTheFolderWasClosedIsListedAndSaved()
+        {
+            var file = Path.Combine(FormDriver.NewDir(), "MailOther.xml");
+            var buf = new MailBuf(MailBufType.Other, "", file);
+            buf.Add(new MailItem { MailType = MailType.Recv, From = "someone@example.com", Subject = "a", Body = "" });
+            // The folder is shown before the sorter saved.
+            buf.Open();
+            Assert.Equal(new[] { "a" }, buf.GetEnum().Select(x => x.Subject));
+            buf.Save();
+
+            var saved = new MailBuf(MailBufType.Other, "", file);
+            saved.Open();
+            Assert.Equal(new[] { "a" }, saved.GetEnum().Select(x => x.Subject));
+            Assert.Equal(1, saved.Nums);
+        }
+
+        [Fact]
         public void EditAndReload_ARetypedFailedMailIsSavedThenSortedIntoItsDevice()
         {
             var dir = MailServer.InitSys();

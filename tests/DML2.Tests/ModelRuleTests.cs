@@ -9,7 +9,7 @@ using Xunit;
 namespace DML2.Tests
 {
     /// <summary>
-    /// The rules the jobs rest on: data mail parsing.
+    /// The rules the jobs rest on: data mail parsing, and saves that fail.
     /// </summary>
     public class ModelRuleTests
     {
@@ -65,6 +65,11 @@ namespace DML2.Tests
             // A reading dated after the last time belongs to the year before.
             Assert.Equal(new DateTime(2023, 12, 31, 12, 0, 0), tm.CsvLines[1].Timestamp);
 
+            // A slot that is no number stays empty in its channel; a last slot under six characters is not read.
+            tm = TmPart.Create(TmSection + "05010955------000046 \r\n");
+            Assert.Equal(new[] { 2, CsvValue.EmptyValue, 46 },
+                new[] { tm.CsvLines[2].Cols, tm.CsvLines[2].Values[0].Value, tm.CsvLines[2].Values[1].Value });
+
             // No block letter; all-zero times.
             tm = TmPart.Create("3\r\n3.5\r\nT9\r\n" + new string('0', 20) + TmHeader.Substring(20) + "\r\n");
             Assert.Equal(new object[] { 3, TmBlock.None, new DateTime(2000, 1, 1), new DateTime(2000, 1, 1) },
@@ -77,6 +82,33 @@ namespace DML2.Tests
             Assert.Null(TmPart.Create("XA\r\n"));
             Assert.Null(TmPart.Create(TmSection.Replace("010M", "0x0M")));
             Assert.Null(TmPart.Create(TmSection.Replace("2405011000", "2405321000")));
+        }
+
+        [Fact]
+        public void Saves_ThatCannotWriteTheirFileFailAndDoNotPassForSaved()
+        {
+            Sys.Instance.Init(FormDriver.NewDir());
+            var sys = Sys.Instance;
+            var tmItem = new TmItem("2001", TmBlock.A);
+            sys.TmList.Add(tmItem);
+            tmItem.CsvBufNama.Open();
+            tmItem.CsvBufNama.AddRange(new[] { new CsvLine(new DateTime(2024, 5, 1), new CsvValue[] { new CsvValueNama(1) }) });
+            sys.MailBufFail.Open();
+            sys.MailBufFail.Add(new MailItem { MailType = MailType.Recv, From = "dm@example.com", Subject = "a", Body = "" });
+
+            // A folder where each file should be: the file cannot be written.
+            foreach (var file in new[] { tmItem.CsvBufNama.FileNameCsv, sys.MailBufFail.FileNameBuf, sys.TmList.FileName,
+                sys.DmList.FileName, sys.MailAccount.FileName, sys.Config.FileName })
+            {
+                File.Delete(file);
+                Directory.CreateDirectory(file);
+            }
+            Assert.ThrowsAny<Exception>(() => tmItem.CsvBufNama.Save());
+            Assert.ThrowsAny<Exception>(() => sys.MailBufFail.Save());
+            Assert.ThrowsAny<Exception>(() => sys.TmList.Save());
+            Assert.ThrowsAny<Exception>(() => sys.DmList.Save());
+            Assert.ThrowsAny<Exception>(() => sys.MailAccount.Save());
+            Assert.ThrowsAny<Exception>(() => sys.Config.Save());
         }
 
         [Fact]

@@ -86,6 +86,17 @@ namespace DML2.Tests
                 FormDriver.Click(loading, "btnCancel");
                 Assert.True(vm.CancellationToken.IsCancellationRequested);
                 vm.Busy = false;
+
+                // A run that throws hands its error on and still ends busy, so the dialog goes.
+                var run = vm.RunAsync(() => throw new IOException("disk full"));
+                var until = DateTime.Now.AddSeconds(5);
+                while (!run.IsCompleted && DateTime.Now < until)
+                {
+                    Application.DoEvents();
+                }
+                Assert.IsType<IOException>(run.Exception.InnerException);
+                Assert.False(vm.Busy);
+                Assert.False(loading.Visible);
                 loading.Dispose();
             }
         }

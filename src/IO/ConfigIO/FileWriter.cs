@@ -59,15 +59,15 @@ namespace DML2.IO.ConfigIO
             StreamWriter sw = null;
             try
             {
-                // Any open or save failure is swallowed. Because the file is truncated on open, a
-                // failed save can leave the settings file empty.
+                // Any open or save failure is passed on to the caller. Because the file is
+                // truncated on open, a failed save can leave the settings file empty.
                 sw = new StreamWriter(fileName, false, new UTF8Encoding(false));
                 doc.Save(sw);
             }
             catch
             {
                 // 保存に失敗した場合
-                return;
+                throw;
             }
             finally
             {

@@ -45,8 +45,8 @@ namespace DML2.IO.CsvBufIO
 			StreamWriter exSw = null;
 			try
 			{
-				// FileMode.Create truncates the file. Every kind of failure is swallowed, so a
-				// write may be lost without any sign.
+				// FileMode.Create truncates the file. A failure is passed on to the caller, so a
+				// lost write does not pass for a saved one.
 				exFs = new FileStreamEx(filename, FileMode.Create, FileAccess.Write, FileShare.None);
 				exSw = new StreamWriter(exFs.FileStream, new UTF8Encoding(false));
 				
@@ -54,6 +54,7 @@ namespace DML2.IO.CsvBufIO
 			}
 			catch
 			{
+				throw;
 			}
 			finally
 			{

@@ -269,12 +269,15 @@ namespace DML2.IO.DataMailIO {
             }
 
             var values = new List<CsvValue>();
-            // Value slots that do not parse are skipped, so later values shift down in the array
-            // and lose their channel position.
-            for ( int i = 8; i < line.Length; i += 6 ) {
+            // A value slot that does not parse stays empty, so later values keep their channel
+            // position; a last slot shorter than six characters is not read.
+            for ( int i = 8; i + 6 <= line.Length; i += 6 ) {
                 int value;
                 if ( int.TryParse( line.Substring( i, 6 ), out value ) ) {
                     values.Add( new CsvValueNama( value ) );
+                }
+                else {
+                    values.Add( new CsvValueEmpty() );
                 }
             }
 

@@ -39,13 +39,13 @@ namespace DML2.IO.MailAccountIO
             {
                 writer = new StreamWriter(fileName, false, new UTF8Encoding(false));
                 // Building the document happens before the file is opened, so a failed open leaves
-                // the old file untouched; errors are swallowed.
+                // the old file untouched; errors are passed on to the caller.
                 doc.Save(writer);
                 return;
             }
             catch
             {
-                return;
+                throw;
             }
             finally
             {

@@ -37,13 +37,13 @@ namespace DML2.IO.MailBufIO
             StreamWriter writer;
             try
             {
-                // The file is opened with overwrite, and any open or save failure is swallowed, so
-                // a failed write is not reported to the caller.
+                // The file is opened with overwrite; any open or save failure is passed on to the
+                // caller, so a failed write is not taken for a saved buffer.
                 writer = new StreamWriter(fileName, false, new UTF8Encoding(false));
             }
             catch
             {
-                return;
+                throw;
             }
 
             try
@@ -52,7 +52,7 @@ namespace DML2.IO.MailBufIO
             }
             catch
             {
-                return;
+                throw;
             }
             finally
             {

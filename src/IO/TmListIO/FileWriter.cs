@@ -46,14 +46,14 @@ namespace DML2.IO.TmListIO {
             StreamWriter sr = null;
             try {
                 // FileMode.Create truncates an existing file, and FileShare.None keeps readers out
-                // until Close. Errors are swallowed, so a failed save is silent.
+                // until Close. Errors are passed on to the caller, so a failed save is not silent.
                 fs = new FileStreamEx( this.fileName, FileMode.Create, FileAccess.Write, FileShare.None );
                 sr = new StreamWriter( fs.FileStream, new UTF8Encoding( false ) );
 
                 this.doc.Save( sr );
             }
             catch {
-                return;
+                throw;
             }
             finally {
                 if ( sr != null ) {
