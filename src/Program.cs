@@ -21,11 +21,11 @@ namespace DML2
         [STAThread]
         static void Main()
         {
-            // The named mutex is held for the whole run; result is false when another instance
+            // The named mutex is held for the whole run; createdNew is false when another instance
             // already owns it, and that second instance exits at once.
-            Mutex mutex = new Mutex(true, Properties.Resources.ProductName, out bool result);
+            Mutex mutex = new Mutex(true, Properties.Resources.ProductName, out bool createdNew);
 
-            if (!result)
+            if (!createdNew)
             {
                 // 2重起動中止
                 mutex.Close();

@@ -171,18 +171,18 @@ namespace DML2.Forms
                 return;
             }
 
-            foreach (var d1 in dirInfo.GetDirectories())
+            foreach (var serialNumDir in dirInfo.GetDirectories())
             {
                 // 「ﾅﾏ」フォルダが無いフォルダは除く
-                if (!Directory.Exists(CreateNamaDirectoryPath(d1.FullName)))
+                if (!Directory.Exists(CreateNamaDirectoryPath(serialNumDir.FullName)))
                     continue;
 
                 // 「製造番号を指定」モードの場合、
                 // 製造番号フォルダによるフィルタ
-                if (cSelectOne.Checked && d1.Name != TargetSerialNum)
+                if (cSelectOne.Checked && serialNumDir.Name != TargetSerialNum)
                     continue;
 
-                lv.Items.Add(d1.Name).Tag = d1.FullName;
+                lv.Items.Add(serialNumDir.Name).Tag = serialNumDir.FullName;
             }
 
             if (lv.Items.Count == 0)
@@ -212,8 +212,8 @@ namespace DML2.Forms
             txtDetail.Text = "";
 
             var lv = cLViewFile;
-            var nameDirInfo = new DirectoryInfo(GetNamaDirectoryPath());
-            if (!nameDirInfo.Exists)
+            var namaDirInfo = new DirectoryInfo(GetNamaDirectoryPath());
+            if (!namaDirInfo.Exists)
             {
                 UpdateControlEnabled();
                 return;
@@ -234,7 +234,7 @@ namespace DML2.Forms
                     fileNamePat = "*B*.csv";
             }
 
-            foreach (var f in nameDirInfo.GetFiles(fileNamePat, SearchOption.TopDirectoryOnly))
+            foreach (var f in namaDirInfo.GetFiles(fileNamePat, SearchOption.TopDirectoryOnly))
             {
                 var item = lv.Items.Add(f.Name);
                 item.SubItems.Add(f.LastWriteTime.ToString());
@@ -446,11 +446,11 @@ namespace DML2.Forms
         /// </summary>
         string GetMemoTxtFilePath()
         {
-            var folderName = GetSerialNumDirectoryPath();
-            if (folderName == "")
+            var serialNumDirPath = GetSerialNumDirectoryPath();
+            if (serialNumDirPath == "")
                 return "";
 
-            return Path.Combine(folderName, "MEMO.TXT");
+            return Path.Combine(serialNumDirPath, "MEMO.TXT");
         }
 
         protected override void Dispose(bool disposing)

@@ -11,8 +11,8 @@ namespace DML2.IO {
         public FileStreamEx( string path, FileMode mode, FileAccess access, FileShare share ) {
             int retryCount = 0;
 
-            bool result = true;
-            while ( result ) {
+            bool keepTrying = true;
+            while ( keepTrying ) {
                 try {
                     this.fs = new FileStream( path, mode, access, share );
                 }
@@ -44,7 +44,7 @@ namespace DML2.IO {
                 catch ( Exception ) {
                     throw;
                 }
-                result = false;
+                keepTrying = false;
             }
         }
 

@@ -1106,8 +1106,8 @@ namespace DML2.Main
         /// </summary>
         private void cMenuHelpHelp_Click(object sender, EventArgs e)
         {
-            var dir = new FileInfo(Assembly.GetExecutingAssembly().Location);
-            var path = Path.Combine(dir.DirectoryName, "DataMailer2.chm");
+            var assemblyFile = new FileInfo(Assembly.GetExecutingAssembly().Location);
+            var path = Path.Combine(assemblyFile.DirectoryName, "DataMailer2.chm");
 
             if (System.IO.File.Exists(path))
             {
@@ -1351,14 +1351,14 @@ namespace DML2.Main
             }
 
             var log = Sys.Instance.LogList;
-            var flag = LogType.Info;
+            var logType = LogType.Info;
             var level = LogLevel.Info;
             var title = "アプリケーション終了。（" + reason + "）";
             var detail = e.CloseReason.ToString();
 
             // The shutdown log goes through the same LogList and is saved right away, since
             // nothing runs after FormClosed.
-            log.Add(flag, level, title, detail);
+            log.Add(logType, level, title, detail);
 
             Sys.Instance.LogList.Save();
 
@@ -1889,7 +1889,7 @@ namespace DML2.Main
             viewManager.OnViewModeChanged();
         }
 
-        private void cLViewDm_ItemClick(object sender, ListViewDm.DmItemClickEventArgs e)
+        private void cLViewDm_DmItemClick(object sender, ListViewDm.DmItemClickEventArgs e)
         {
             if (e.Button == MouseButtons.Right)
             {
@@ -3145,7 +3145,7 @@ namespace DML2.Main
             cLViewDm.Visible = false;
             cLViewDm.DmItemSelect += cLViewDm_DmItemSelect;
             cLViewDm.TmItemSelect += cLViewDm_TmItemSelect;
-            cLViewDm.DmItemClick += cLViewDm_ItemClick;
+            cLViewDm.DmItemClick += cLViewDm_DmItemClick;
             cLViewDm.TmItemClick += cLViewDm_TmItemClick;
             cLViewDm.DmItemDoubleClick += cLViewDm_DmItemDoubleClick;
             cLViewDm.TmItemDoubleClick += cLViewDm_TmItemDoubleClick;

@@ -192,11 +192,11 @@ namespace DML2.Main
 
         private void UpdateListViewItem(ListViewItem li)
         {
-            MailItemViewer derivedMail = new MailItemViewer((MailItem)li.Tag);
+            MailItemViewer viewer = new MailItemViewer((MailItem)li.Tag);
 
-            li.Text = derivedMail.Subject;
-            li.SubItems[1].Text = derivedMail.From;
-            li.SubItems[2].Text = derivedMail.SendTime;
+            li.Text = viewer.Subject;
+            li.SubItems[1].Text = viewer.From;
+            li.SubItems[2].Text = viewer.SendTime;
         }
 
         private ListViewItem GetListViewItem(MailItem mailItem)
@@ -210,7 +210,7 @@ namespace DML2.Main
         }
 
         // ソーター
-        private class MyComparer : System.Collections.IComparer
+        private class SendTimeSorter : System.Collections.IComparer
         {
             public int Compare(Object x, Object y)
             {
@@ -229,7 +229,7 @@ namespace DML2.Main
         public void Init(ImageList imageList)
         {
             this.SmallImageList = imageList;
-            this.ListViewItemSorter = new MyComparer();
+            this.ListViewItemSorter = new SendTimeSorter();
         }
 
         public void Attach(MailBuf model)

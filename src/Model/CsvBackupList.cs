@@ -32,18 +32,18 @@ namespace DML2.Model
 				// 2024.
 				foreach (var fileInfo in directoryInfo.GetFiles(@"*.csv", SearchOption.TopDirectoryOnly))
 				{
-					string[] ss = fileInfo.Name.Split('-');
+					string[] parts = fileInfo.Name.Split('-');
 
 					if(
-						ss.Length >= 3 &&
-						int.TryParse(ss[0], out int i0) &&	// 年
-						int.TryParse(ss[1], out int i1) &&	// 月
-						i1 >= 1 && i1 <= 12
+						parts.Length >= 3 &&
+						int.TryParse(parts[0], out int year) &&	// 年
+						int.TryParse(parts[1], out int month) &&	// 月
+						month >= 1 && month <= 12
 					)
 					{
 						// A month outside 1..12, such as 13, is passed over above, so it cannot stop
 						// the scan of the later files.
-						Create(new DateTime(i0, i1, 1, 0, 0, 0));
+						Create(new DateTime(year, month, 1, 0, 0, 0));
 					}
 				}
 

@@ -65,15 +65,15 @@ namespace DML2.Model
         /// <summary>レポジトリからアイテムを削除 コマンド用</summary>
         public void Remove(string id)
         {
-            var temp = this.GetItem(id);
-            if (temp is null) return;
+            var dmItem = this.GetItem(id);
+            if (dmItem is null) return;
 
             // Removed from the list and announced before its directory is deleted.
-            this.mainBuf.Remove(temp);
-            temp.ItemUpdated -= this.DmItem_ItemUpdated;
-            this.OnItemRemoved(temp);
+            this.mainBuf.Remove(dmItem);
+            dmItem.ItemUpdated -= this.DmItem_ItemUpdated;
+            this.OnItemRemoved(dmItem);
 
-            temp.DeleteDirectory();
+            dmItem.DeleteDirectory();
         }
 
         public bool Contains(string id)
@@ -99,14 +99,14 @@ namespace DML2.Model
         /// <param name="id"></param>
         public void MoveToLast(string id)
         {
-            var temp = this.GetItem(id);
-            if (temp is null) return;
+            var dmItem = this.GetItem(id);
+            if (dmItem is null) return;
 
             // Remove then Add moves the same instance to the end; the list size never changes.
-            this.mainBuf.Remove(temp);
-            this.mainBuf.Add(temp);
+            this.mainBuf.Remove(dmItem);
+            this.mainBuf.Add(dmItem);
             // A move does not set IsModified.
-            OnItemMoved(temp);
+            OnItemMoved(dmItem);
         }
 
         public event EventHandler<DmItemEventArgs> ItemAdded;

@@ -170,21 +170,21 @@ namespace DML2.Model
             // anything.
             if (connectDmID == "") return;
 
-            foreach (var x in mainBuf)
+            foreach (var tm in mainBuf)
             {
                 // Matched by serial rather than by item. Entries of the same serial in the other
                 // block are therefore never freed here.
-                if (x.SerialNum == escapeSerialNum) continue;
+                if (tm.SerialNum == escapeSerialNum) continue;
 
-                if (x.ConnectDmID != connectDmID) continue;
-                if (x.ConnectTmNum != connectTmNum) continue;
+                if (tm.ConnectDmID != connectDmID) continue;
+                if (tm.ConnectTmNum != connectTmNum) continue;
 
-                x.SetBattLowFlag(false);
-                x.SetRs485ErrFlag(false);
-                x.ConnectDmID = "";
+                tm.SetBattLowFlag(false);
+                tm.SetRs485ErrFlag(false);
+                tm.ConnectDmID = "";
                 // A freed unit always falls back to empty DM and TM number 1.
-                x.ConnectTmNum = 1;
-                OnItemConnectChanged(x);
+                tm.ConnectTmNum = 1;
+                OnItemConnectChanged(tm);
             }
         }
 

@@ -169,10 +169,10 @@ namespace DML2.Util
                     {
                         // 受信済みメール
                         UidItem item = receivedUidList.GetItem(uid);
-                        TimeSpan ti = DateTime.Now - item.Timestamp;
+                        TimeSpan elapsed = DateTime.Now - item.Timestamp;
                         // Days is whole days elapsed, so with a period of 7 deletion starts once 8
                         // full days have passed.
-                        if (ti.Days > mailAccount.Pop.RetentionPeriod)
+                        if (elapsed.Days > mailAccount.Pop.RetentionPeriod)
                         {
                             PopDeleteMessage(pop, i);
                             if (Result == ResultCode.Error) { break; }
@@ -236,10 +236,10 @@ namespace DML2.Util
             {
                 Result = ResultCode.Cancel;
             }
-            catch (SocketException pe)
+            catch (SocketException se)
             {
                 Result = ResultCode.Error;
-                switch (pe.SocketErrorCode)
+                switch (se.SocketErrorCode)
                 {
                     case SocketError.HostNotFound:  // 11001
                     case SocketError.NoData:        // 11004
@@ -252,13 +252,13 @@ namespace DML2.Util
                         ErrorCode = PopError.ConnectError;
                         break;
                 }
-                ErrorDetail = $"PopConnect() {pe.ToString()}\r\n{pe.SocketErrorCode}";
+                ErrorDetail = $"PopConnect() {se.ToString()}\r\n{se.SocketErrorCode}";
             }
-            catch (Exception re)
+            catch (Exception e)
             {
                 Result = ResultCode.Error;
                 ErrorCode = PopError.ConnectError;
-                ErrorDetail = "PopConnect() " + re.ToString();
+                ErrorDetail = "PopConnect() " + e.ToString();
             }
         }
         private void PopAuthenticate(Pop3Client pop, CancellationToken ct)

@@ -121,13 +121,13 @@ namespace DML2.Util
                 // 証明書検証処理（証明書の内容をチェックし、接続しても安全かどうかチェックする）を登録
                 smtp.ServerCertificateValidationCallback = 
                     new System.Net.Security.RemoteCertificateValidationCallback(
-                        delegate (Object s, 
-                                  System.Security.Cryptography.X509Certificates.X509Certificate c, 
-                                  System.Security.Cryptography.X509Certificates.X509Chain h, 
-                                  System.Net.Security.SslPolicyErrors e)
+                        delegate (Object sender, 
+                                  System.Security.Cryptography.X509Certificates.X509Certificate certificate, 
+                                  System.Security.Cryptography.X509Certificates.X509Chain chain, 
+                                  System.Net.Security.SslPolicyErrors sslPolicyErrors)
                         {
                             // 証明書に問題がない場合のみ接続を許可する
-                            return e == System.Net.Security.SslPolicyErrors.None;
+                            return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
                         }
                     );
                 // 接続処理

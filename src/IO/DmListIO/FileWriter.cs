@@ -46,21 +46,21 @@ namespace DML2.IO.DmListIO {
 
 
             FileStreamEx fs = null;
-            StreamWriter sr = null;
+            StreamWriter sw = null;
             try {
                 // FileMode.Create truncates an existing file, and FileShare.None keeps readers out
                 // until Close. Errors are passed on to the caller, so a failed save is not silent.
                 fs = new FileStreamEx( this.fileName, FileMode.Create, FileAccess.Write, FileShare.None );
-                sr = new StreamWriter( fs.FileStream, new UTF8Encoding( false ) );
+                sw = new StreamWriter( fs.FileStream, new UTF8Encoding( false ) );
 
-                this.doc.Save( sr );
+                this.doc.Save( sw );
             }
             catch {
                 throw;
             }
             finally {
-                if ( sr != null ) {
-                    sr.Close();
+                if ( sw != null ) {
+                    sw.Close();
                 }
                 if ( fs != null ) {
                     fs.Close();

@@ -133,13 +133,13 @@ namespace DML2.IO.MailIO
         private DmItem UpdateDmItem(SubjectPart subjPart, DmPart dmPart)
         {
             // データメール情報
-            DmItem tmp = dmList.GetItem(dmPart.SerialNum);
+            DmItem dmItem = dmList.GetItem(dmPart.SerialNum);
             // A serial number seen for the first time adds a new terminal, so every parsed mail
             // always yields a DmItem.
-            if (tmp == null)
+            if (dmItem == null)
             {
-                tmp = new DmItem(dmPart.SerialNum);
-                dmList.Add(tmp);
+                dmItem = new DmItem(dmPart.SerialNum);
+                dmList.Add(dmItem);
             }
 
             // 定時打ち
@@ -155,35 +155,35 @@ namespace DML2.IO.MailIO
                     };
 
                     // データメール端末CSVバッファへ登録
-                    tmp.CsvBufBatt.Add(new CsvLine(subjPart.CreateTime, values));
+                    dmItem.CsvBufBatt.Add(new CsvLine(subjPart.CreateTime, values));
                 }
             }
 
             // ログ
-            bool? isBattLow = tmp.UpdateBattValue(dmPart.BattValue, config.BattLimit);
+            bool? isBattLow = dmItem.UpdateBattValue(dmPart.BattValue, config.BattLimit);
             if (isBattLow == true)
             {
                 logs.Add(LogType.BattLow, LogLevel.Error,
                     string.Format("メール端末「{0}」の電源電圧がしきい値よりも低下しました。（{1}）",
-                    tmp.SerialNum, subjPart.CreateTime.ToString("MM/dd HH:mm")), "");
+                    dmItem.SerialNum, subjPart.CreateTime.ToString("MM/dd HH:mm")), "");
             }
             else if (isBattLow == false)
             {
                 logs.Add(LogType.Info, LogLevel.Info,
                     string.Format("メール端末「{0}」の電源電圧が復旧しました。（{1}）",
-                    tmp.SerialNum, subjPart.CreateTime.ToString("MM/dd HH:mm")), "");
+                    dmItem.SerialNum, subjPart.CreateTime.ToString("MM/dd HH:mm")), "");
             }
 
             // 情報を更新
-            tmp.Interval = dmPart.Interval;
-            tmp.BaseHour = dmPart.BaseHour;
+            dmItem.Interval = dmPart.Interval;
+            dmItem.BaseHour = dmPart.BaseHour;
             // The stored address is replaced by the one in the body, which is what later unmanaged
             // mails are matched against.
-            tmp.MailAddress = dmPart.FromAddress;
-            tmp.LastUpdate = subjPart.CreateTime;
-            tmp.OnNotifyUpdated();
+            dmItem.MailAddress = dmPart.FromAddress;
+            dmItem.LastUpdate = subjPart.CreateTime;
+            dmItem.OnNotifyUpdated();
 
-            return tmp;
+            return dmItem;
         }
 
         /// <summary>
@@ -239,21 +239,21 @@ namespace DML2.IO.MailIO
         private TmItem UpdateTmItem(SubjectPart subjPart, TmPart tmPart, DmItem dmItem)
         {
             // TM-RS485コンバータ情報
-            TmItem tmp = tmList.GetItem(tmPart.SerialNum,tmPart.Block);
+            TmItem tmItem = tmList.GetItem(tmPart.SerialNum,tmPart.Block);
             // Loggers are keyed by serial number and block together, so the same serial in another
             // block is a separate item.
-            if (tmp == null)
+            if (tmItem == null)
             {
                 // 無い場合はnew
-                tmp = new TmItem(tmPart.SerialNum,tmPart.Block);
-                tmList.Add(tmp);
+                tmItem = new TmItem(tmPart.SerialNum,tmPart.Block);
+                tmList.Add(tmItem);
             }
 
             // 端末通信エラー回復ログ
-            bool? isRs485ErrLog = tmp.UpdateRs485ErrFlag(false);
+            bool? isRs485ErrLog = tmItem.UpdateRs485ErrFlag(false);
             // Recovery is logged only when the error flag turns off, and not for block B,
             // mirroring the error log.
-            if (isRs485ErrLog == false && tmp.Block !=TmBlock.B)
+            if (isRs485ErrLog == false && tmItem.Block !=TmBlock.B)
             {
                 logs.Add(LogType.Info, LogLevel.Info,
                     string.Format("メール端末「{0} - CH{1}」が通信エラーから復旧しました。（{2}）",
@@ -273,36 +273,36 @@ namespace DML2.IO.MailIO
                     };
 
                     // TM-RS485コンバータCSVバッファへ登録
-                    tmp.CsvBufBatt.Add(new CsvLine(subjPart.CreateTime, values));
+                    tmItem.CsvBufBatt.Add(new CsvLine(subjPart.CreateTime, values));
                 }
             }
 
             // CH有り収集データCSVバッファにチャンネル数設定
-            tmp.CsvBufNama.Cols = tmPart.ChNum;
+            tmItem.CsvBufNama.Cols = tmPart.ChNum;
             // CH有り収集データCSVバッファに行を追加
-            tmp.CsvBufNama.AddRange(tmPart.CsvLines);
+            tmItem.CsvBufNama.AddRange(tmPart.CsvLines);
 
             // 電源異常ログ
-            bool? isBattLow = tmp.UpdateBattValue(tmPart.BattValue, config.BattLimit);
+            bool? isBattLow = tmItem.UpdateBattValue(tmPart.BattValue, config.BattLimit);
             if(isBattLow == true)
             {
                 logs.Add(LogType.BattLow, LogLevel.Error,
                     string.Format("データロガー「{0}」の電源電圧がしきい値よりも低下しました。（{1}）",
-                    tmp.SerialNum, subjPart.CreateTime.ToString("MM/dd HH:mm")), "");
+                    tmItem.SerialNum, subjPart.CreateTime.ToString("MM/dd HH:mm")), "");
             }
             else if(isBattLow == false)
             {
                 logs.Add(LogType.Info, LogLevel.Info,
                     string.Format("データロガー「{0}」の電源電圧が復旧しました。（{1}）",
-                    tmp.SerialNum, subjPart.CreateTime.ToString("MM/dd HH:mm")), "");
+                    tmItem.SerialNum, subjPart.CreateTime.ToString("MM/dd HH:mm")), "");
             }
 
             // 情報を更新
-            tmp.Interval = tmPart.Interval;
-            tmp.LastUpdate = subjPart.CreateTime;
-            tmp.OnNotifyUpdated();
+            tmItem.Interval = tmPart.Interval;
+            tmItem.LastUpdate = subjPart.CreateTime;
+            tmItem.OnNotifyUpdated();
 
-            return tmp;
+            return tmItem;
         }
 
         /// <summary>
