@@ -1081,8 +1081,6 @@ namespace DML2.Main
             {
                 //スタートアップへ登録（ショートカットファイル設置）
                 var dirPath = Environment.GetFolderPath(Environment.SpecialFolder.Startup);
-                // fileName is not used. The shortcut name is fixed above.
-                var fileName = Path.GetFileNameWithoutExtension(Application.ExecutablePath);
                 var shell = new WshShell();
                 var link = (IWshShortcut)shell.CreateShortcut(Path.Combine(dirPath, "DataMailer2.lnk"));
 

@@ -845,19 +845,18 @@ namespace DML2.Main
         }
         private TreeNode GetTmItemNode(string tmID)
         {
-            string key = tmID;
             // Loggers can hang under any terminal or under the logger root, so every terminal is
             // searched before the root; null means no node was found.
             foreach (TreeNode dmNode in GetDmRootNode().Nodes)
             {
-                if (dmNode.Nodes.ContainsKey(key))
+                if (dmNode.Nodes.ContainsKey(tmID))
                 {
-                    return dmNode.Nodes[key];
+                    return dmNode.Nodes[tmID];
                 }
             }
-            if (GetTmRootNode().Nodes.ContainsKey(key))
+            if (GetTmRootNode().Nodes.ContainsKey(tmID))
             {
-                return GetTmRootNode().Nodes[key];
+                return GetTmRootNode().Nodes[tmID];
             }
             return null;
         }
@@ -930,13 +929,11 @@ namespace DML2.Main
         /// </summary>
         public void SelectItem(DmItem dmItem)
         {
-            TreeNode node = GetDmItemNode(dmItem.DmID);
-            SelectedNode = node;
+            SelectedNode = GetDmItemNode(dmItem.DmID);
         }
         public void SelectItem(TmItem tmItem)
         {
-            TreeNode node = GetTmItemNode(tmItem.TmID);
-            SelectedNode = node;
+            SelectedNode = GetTmItemNode(tmItem.TmID);
         }
 
         /// <summary>

@@ -139,7 +139,7 @@ namespace DML2.Model
         /// </summary>
         public TmItem[] GetDmConnectItems(string dmID)
         {
-            return mainBuf.Where(x => x.ConnectDmID == dmID).OrderBy(x => x.ConnectCode).Select(x => x).ToArray();
+            return mainBuf.Where(x => x.ConnectDmID == dmID).OrderBy(x => x.ConnectCode).ToArray();
         }
 
         public void UpdateConnectInfo(TmItem tm, string connectDmID, int connectTmNum)

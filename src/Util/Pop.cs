@@ -319,7 +319,6 @@ namespace DML2.Util
             catch (Exception e)
             {
                 Result = ResultCode.Error;
-                Result = ResultCode.Error;
                 ErrorCode = PopError.NetworkError;
                 ErrorDetail = "PopGetMessage() " + e.ToString();
                 return null;
@@ -333,7 +332,6 @@ namespace DML2.Util
             }
             catch (Exception e)
             {
-                Result = ResultCode.Error;
                 Result = ResultCode.Error;
                 ErrorCode = PopError.NetworkError;
                 ErrorDetail = "PopDeleteMessage() " + e.ToString();

@@ -188,7 +188,6 @@ namespace DML2.Util
             catch (Exception e)
             {
                 Result = ResultCode.Error;
-                Result = ResultCode.Error;
                 ErrorCode = SmtpError.AuthError;
                 ErrorDetail = "SmtpAuthentticate() " + e.ToString();
             }
