@@ -4,11 +4,11 @@ using System.Xml;
 
 namespace DML2.IO {
     // 指定ノード配下のテキスト型データを取得する
+    /// <summary>
+    /// Reads XML values by child element name, falling back to a default when the node is
+    /// missing or its text does not parse.
+    /// </summary>
     public class XmlReadUtil {
-        /// <summary>
-        /// Reads XML values by child element name, falling back to a default when the node is
-        /// missing or its text does not parse.
-        /// </summary>
         public XmlNode GetNode( XmlNode parent, string name ) {
             return parent.SelectSingleNode( name );
         }

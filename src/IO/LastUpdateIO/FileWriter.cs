@@ -38,7 +38,8 @@ namespace DML2.IO.LastUpdateIO
                 // FileShare.None makes the write fail instead of interleaving when another process
                 // holds the file; that failure is ignored.
                 exFs = new FileStreamEx(FilePath, FileMode.Create, FileAccess.Write, FileShare.None);
-                // This file alone uses Shift-JIS, while the other files are UTF-8 without a BOM.
+                // This file and version.txt use Shift-JIS, while the other files are UTF-8 without
+                // a BOM.
                 exSw = new StreamWriter(exFs.FileStream, Encoding.GetEncoding("shift-jis"));
 
                 exSw.Write(buf);
